@@ -78,11 +78,22 @@ public class StepTests
     }
 
     [Fact]
-    public void AStepWithoutAnImageFails()
+    public void MistakesAreReportedAndAFailedRunPublishesFalse()
     {
+        UI_Out.M_instance.Clear();
         NewJob(false);
         Assert.False(NewStep(10, 20, 30, 60).ExeModule());
         Assert.Contains("无图像输入", UI_Out.M_instance.Text);
+        Cthread job = NewJob();
+        CreatePtoPoint step = NewStep(10, 20, 30, 60);
+        UI_CreatePtoPoint.Instance.Open(step);
+        UI_Tool.M_instance.jobView.SelectedNode = null;
+        step.ExeModule();
+        Assert.Contains("获取对象失败", UI_Out.M_instance.Text);
+        step.ModuleParam.ModuleName = null;
+        Assert.False(step.ExeModule());
+        Assert.Equal(false, job.GeOutPutParamByName(".模块运行状态", DataType.布尔));
+        Assert.Contains("ArgumentNullException", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ErrorLog.txt")));
     }
 
     [Fact]
