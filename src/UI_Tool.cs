@@ -63,11 +63,12 @@ namespace ProSchedule
         /// <summary>Creates a step in the selected job, named by its DisplayName and a number unique in the job.</summary>
         public ToolBase AddStep(Type type)
         {
+            Cthread job = Job;
             ToolBase tool = (ToolBase)Activator.CreateInstance(type);
             int n = 1;
-            while (Job.Tools.Exists(t => t.ModuleParam.ModuleName == tool.ModuleParam.tooltype + n)) n++;
+            while (job.Tools.Exists(t => t.ModuleParam.ModuleName == tool.ModuleParam.tooltype + n)) n++;
             tool.ModuleParam.ModuleName = tool.ModuleParam.tooltype + n;
-            Job.Tools.Add(tool);
+            job.Tools.Add(tool);
             ShowSteps();
             return tool;
         }
