@@ -145,6 +145,7 @@ namespace ZenviNo
             catch
             {
                 UI_Out.M_instance.Output("获取对象失败", Color.Red);
+                throw;
             }
 
 

@@ -90,8 +90,9 @@ public class StepTests
         CreatePtoPoint step = NewStep(10, 20, 30, 60);
         UI_CreatePtoPoint.Instance.Open(step);
         UI_Tool.M_instance.jobView.SelectedNode = null;
-        step.ExeModule();
+        Assert.False(step.ExeModule());
         Assert.Contains("获取对象失败", UI_Out.M_instance.Text);
+        UI_CreatePtoPoint.Instance.Hide();
         step.ModuleParam.ModuleName = null;
         Assert.False(step.ExeModule());
         Assert.Equal(false, job.GeOutPutParamByName(".模块运行状态", DataType.布尔));
