@@ -347,6 +347,7 @@ namespace ZenviNo
             // 5 iterations and a clipping factor of 2.
             HOperatorSet.FitLineContourXld(xldcont, "tukey", -1, 0, 5, 2, out row1, out col1, out row2, out col2,
                out nr, out nc, out dist);
+            xldcont.Dispose();
 
             QLine result = new QLine();
             // The row results are stored in X and the column results in Y, which matches how the

@@ -27,6 +27,10 @@ namespace HalconDotNet
 
     public class HObject
     {
+        /// <summary>Nothing native to release: this stand-in's objects are managed.</summary>
+        public void Dispose()
+        {
+        }
     }
 
     public class HImage : HObject
