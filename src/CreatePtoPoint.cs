@@ -272,32 +272,32 @@ namespace ZenviNo
                 );
                 // Each contour is copied into its own one-item list, so downstream steps receive a
                 // list even though there is a single shape.
-                this.AddOutPutParam("创建首点", ((DataType)21).ToString(), Longs);
+                this.AddOutPutParam("创建首点", DataType.轮廓集合.ToString(), Longs);
 
                 List<HXLD> Lo1ngs = new List<HXLD>();
                 HXLD out11 = new HXLD(XCross2);
                 Lo1ngs.Add(out11
                 );
-                this.AddOutPutParam("创建末点", ((DataType)21).ToString(), Lo1ngs);
+                this.AddOutPutParam("创建末点", DataType.轮廓集合.ToString(), Lo1ngs);
 
                 List<HXLD> Longs1 = new List<HXLD>();
                 HXLD out2 = new HXLD(XCross3);
                 Longs1.Add(out2
                 );
-                this.AddOutPutParam("创建中点", ((DataType)21).ToString(), Longs1);
+                this.AddOutPutParam("创建中点", DataType.轮廓集合.ToString(), Longs1);
 
            
                 List<HXLD> Longs2 = new List<HXLD>();
                 HXLD out3 = new HXLD(XCross4);
                 Longs2.Add(out3
                 );
-                this.AddOutPutParam("两点直线", ((DataType)21).ToString(), Longs2);
-                this.AddOutPutParam("中心X", ((DataType)8).ToString(), centerpointx);
-                this.AddOutPutParam("中心Y", ((DataType)8).ToString(), centerpointy);
-                this.AddOutPutParam("弧度", ((DataType)8).ToString(), centerpointa);
-                this.AddOutPutParam("角度", ((DataType)8).ToString(), (centerpointa.TupleDeg()+dOffset));
-                this.AddOutPutParam("距离", ((DataType)8).ToString(), centerpointd);
-                this.AddOutPutParam("直线", ((DataType)5).ToString(), resultLine);
+                this.AddOutPutParam("两点直线", DataType.轮廓集合.ToString(), Longs2);
+                this.AddOutPutParam("中心X", DataType.数值.ToString(), centerpointx);
+                this.AddOutPutParam("中心Y", DataType.数值.ToString(), centerpointy);
+                this.AddOutPutParam("弧度", DataType.数值.ToString(), centerpointa);
+                this.AddOutPutParam("角度", DataType.数值.ToString(), (centerpointa.TupleDeg()+dOffset));
+                this.AddOutPutParam("距离", DataType.数值.ToString(), centerpointd);
+                this.AddOutPutParam("直线", DataType.直线.ToString(), resultLine);
 
                 commonResult.ProjectId = this.ModuleParam.ProjectID;
                 commonResult.Tooltype = this.ModuleParam.tooltype;
@@ -312,7 +312,7 @@ namespace ZenviNo
                 ResultsList.Add(commonResult);
                 unitCell.ResultsDic[this.ModuleParam.ModuleName] = ResultsList;
 
-                this.AddOutPutParam("模块运行状态", ((DataType)15).ToString(), true);
+                this.AddOutPutParam("模块运行状态", DataType.布尔.ToString(), true);
 
                 return true;
             }
@@ -320,7 +320,7 @@ namespace ZenviNo
             {
                 // Failure is published as false so that later steps can branch on the run status.
                 // The error itself is logged, not rethrown.
-                this.AddOutPutParam("模块运行状态", ((DataType)15).ToString(), false);
+                this.AddOutPutParam("模块运行状态", DataType.布尔.ToString(), false);
                 Log.SaveError(ex);
                 return false;
             }

@@ -3,7 +3,7 @@ using System.IO;
 
 namespace Kintai.VisionCore
 {
-    /// <summary>The types of a job's outputs; the numbers are the ones the steps cast.</summary>
+    /// <summary>The types of a job's outputs.</summary>
     public enum DataType
     {
         图像 = 1,
