@@ -188,9 +188,7 @@ namespace ZenviNo
                 Y1[1] = pointy2;
                 // With only two points, the fitted line runs through both of them. It is kept as
                 // the typed line output, while XCross4 below is the drawn segment.
-                QLine line = FitLine(X1, Y1);
-           
-                resultLine = line;
+                resultLine = FitLine(X1, Y1);
                 centerpointd = HMisc.DistancePp(pointx1, pointy1,pointx2,pointy2);
                 // AngleLx returns radians between -pi and pi, measured against the horizontal
                 // axis. The radian output below keeps this raw value, while the degree output, the
@@ -267,30 +265,22 @@ namespace ZenviNo
                 }
            
                 List<HXLD> Longs = new List<HXLD>();
-                HXLD out1 = new HXLD(XCross1);
-                Longs.Add(out1
-                );
+                Longs.Add(new HXLD(XCross1));
                 // Each contour is copied into its own one-item list, so downstream steps receive a
                 // list even though there is a single shape.
                 this.AddOutPutParam("创建首点", DataType.轮廓集合.ToString(), Longs);
 
                 List<HXLD> Lo1ngs = new List<HXLD>();
-                HXLD out11 = new HXLD(XCross2);
-                Lo1ngs.Add(out11
-                );
+                Lo1ngs.Add(new HXLD(XCross2));
                 this.AddOutPutParam("创建末点", DataType.轮廓集合.ToString(), Lo1ngs);
 
                 List<HXLD> Longs1 = new List<HXLD>();
-                HXLD out2 = new HXLD(XCross3);
-                Longs1.Add(out2
-                );
+                Longs1.Add(new HXLD(XCross3));
                 this.AddOutPutParam("创建中点", DataType.轮廓集合.ToString(), Longs1);
 
            
                 List<HXLD> Longs2 = new List<HXLD>();
-                HXLD out3 = new HXLD(XCross4);
-                Longs2.Add(out3
-                );
+                Longs2.Add(new HXLD(XCross4));
                 this.AddOutPutParam("两点直线", DataType.轮廓集合.ToString(), Longs2);
                 this.AddOutPutParam("中心X", DataType.数值.ToString(), centerpointx);
                 this.AddOutPutParam("中心Y", DataType.数值.ToString(), centerpointy);
