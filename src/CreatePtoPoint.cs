@@ -92,7 +92,7 @@ namespace ZenviNo
                      // The data type is read from the dialog's link control, so this depends on
                      // the UI_CreatePtoPoint instance existing before the step runs.
                      DataType type =UI_CreatePtoPoint.Instance.linkControls1.DataType;
-                    sender = unitCell.GeOutPutParamByName(Linkstring, type);
+                    sender = unitCell.GetOutPutParamByName(Linkstring, type);
                     intputImage = (HImage)sender;
                 }
                 if (intputImage != null)
@@ -113,7 +113,7 @@ namespace ZenviNo
                 {
                     UI_CreatePtoPoint.Instance.linkControls2.Text = Linkstring1;
                     DataType type1 = UI_CreatePtoPoint.Instance.linkControls2.DataType;
-                    sender1 = unitCell.GeOutPutParamByName(Linkstring1, type1);
+                    sender1 = unitCell.GetOutPutParamByName(Linkstring1, type1);
                     // A coordinate is overwritten only when its link resolves to a non-null value.
                     // If a link is missing or returns null, the value from the last run or from
                     // the saved settings is kept.
@@ -123,21 +123,21 @@ namespace ZenviNo
                 {
                     UI_CreatePtoPoint.Instance.linkControls3.Text = Linkstring2;
                     DataType type2 = UI_CreatePtoPoint.Instance.linkControls3.DataType;
-                    sender2 = unitCell.GeOutPutParamByName(Linkstring2, type2);
+                    sender2 = unitCell.GetOutPutParamByName(Linkstring2, type2);
                     if (sender2 != null) pointy1 = Convert.ToDouble(sender2.ToString());
                 }
                 if (Linkstring3 != null)
                 {
                     UI_CreatePtoPoint.Instance.linkControls4.Text = Linkstring3;
                     DataType type3 = UI_CreatePtoPoint.Instance.linkControls4.DataType;
-                    sender3 = unitCell.GeOutPutParamByName(Linkstring3, type3);
+                    sender3 = unitCell.GetOutPutParamByName(Linkstring3, type3);
                     if (sender3 != null) pointx2 = Convert.ToDouble(sender3.ToString());
                 }
                 if (Linkstring4 != null)
                 {
                     UI_CreatePtoPoint.Instance.linkControls5.Text = Linkstring4;
                     DataType type4 = UI_CreatePtoPoint.Instance.linkControls5.DataType;
-                    sender4 = unitCell.GeOutPutParamByName(Linkstring4, type4);
+                    sender4 = unitCell.GetOutPutParamByName(Linkstring4, type4);
                     if (sender4 != null) pointy2 = Convert.ToDouble(sender4.ToString());
                 }
 

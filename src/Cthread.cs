@@ -43,7 +43,7 @@ namespace Algorithm.Cthreads
 
         public string GetoneImage() => image == null ? null : jobName + ".图像";
 
-        public object GeOutPutParamByName(string link, DataType type)
+        public object GetOutPutParamByName(string link, DataType type)
         {
             return Outputs.TryGetValue(link, out Tuple<string, object> o) && o.Item1 == type.ToString() ? o.Item2 : null;
         }

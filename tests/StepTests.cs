@@ -35,7 +35,7 @@ public class StepTests
         return step;
     }
 
-    static double Number(Cthread job, string link) => Convert.ToDouble(job.GeOutPutParamByName(link, DataType.数值).ToString());
+    static double Number(Cthread job, string link) => Convert.ToDouble(job.GetOutPutParamByName(link, DataType.数值).ToString());
 
     static string LogText(string file) => File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file));
 
@@ -56,9 +56,9 @@ public class StepTests
         Assert.Equal(Math.Atan2(-20, 40), radians, 9);
         double degrees = radians * 180 / Math.PI + 90;
         Assert.Equal(degrees, Number(job, "点点构建1.角度"), 9);
-        QLine line = (QLine)job.GeOutPutParamByName("点点构建1.直线", DataType.直线);
+        QLine line = (QLine)job.GetOutPutParamByName("点点构建1.直线", DataType.直线);
         Assert.Equal(new[] { 10, 20, 30, 60.0 }, new[] { line.起点.X, line.起点.Y, line.终点.X, line.终点.Y }.Select(v => Math.Round(v, 9)));
-        Assert.Equal(true, job.GeOutPutParamByName("点点构建1.模块运行状态", DataType.布尔));
+        Assert.Equal(true, job.GetOutPutParamByName("点点构建1.模块运行状态", DataType.布尔));
         CommonResult record = Assert.Single(job.ResultsDic["点点构建1"]);
         Assert.Equal(new[] { 20, 40, degrees, 44.7214 }, new[] { record.Q_ROW, record.Q_COL, record.Q_Angle, Math.Round(record.Distance, 4) });
         Assert.Contains("点点构建1 X:20 Y:40", UI_Out.M_instance.Text);
@@ -95,7 +95,7 @@ public class StepTests
         UI_CreatePtoPoint.Instance.Hide();
         step.ModuleParam.ModuleName = null;
         Assert.False(step.ExeModule());
-        Assert.Equal(false, job.GeOutPutParamByName(".模块运行状态", DataType.布尔));
+        Assert.Equal(false, job.GetOutPutParamByName(".模块运行状态", DataType.布尔));
         Assert.Contains("ArgumentNullException", LogText("ErrorLog.txt"));
     }
 
