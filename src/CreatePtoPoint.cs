@@ -85,7 +85,7 @@ namespace ZenviNo
             {
                 if (this.unitCell == null)
                 {
-                    unitCell = base.GetJoeName();
+                    unitCell = base.GetJob();
                 }
                 if (Linkstring != null)
                 {

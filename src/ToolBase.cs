@@ -29,13 +29,13 @@ namespace Algorithm.TemplateModule
 
         public abstract bool ExeModule();
 
-        public Cthread GetJoeName() => Cthread.FindJobByName(jobName);
+        public Cthread GetJob() => Cthread.FindJobByName(jobName);
 
         public ImageWindowControl GetImageWindowControl() => ImageWindowControl.M_instance;
 
         public void AddOutPutParam(string name, string type, object value)
         {
-            GetJoeName().Outputs[ModuleParam.ModuleName + "." + name] = Tuple.Create(type, value);
+            GetJob().Outputs[ModuleParam.ModuleName + "." + name] = Tuple.Create(type, value);
         }
     }
 }

@@ -72,7 +72,7 @@ namespace ZenviNo
         public void Open(CreatePtoPoint tool)
         {
             step = tool;
-            Cthread job = tool.GetJoeName();
+            Cthread job = tool.GetJob();
             foreach (LinkControls link in new[] { linkControls1, linkControls2, linkControls3, linkControls4, linkControls5 }) link.Fill(job);
             linkControls1.Text = tool.Linkstring;
             linkControls2.Text = tool.Linkstring1;
