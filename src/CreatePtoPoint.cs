@@ -264,24 +264,24 @@ namespace ZenviNo
                     }
                 }
            
-                List<HXLD> Longs = new List<HXLD>();
-                Longs.Add(new HXLD(XCross1));
+                List<HXLD> firstPointList = new List<HXLD>();
+                firstPointList.Add(new HXLD(XCross1));
                 // Each contour is copied into its own one-item list, so downstream steps receive a
                 // list even though there is a single shape.
-                this.AddOutPutParam("创建首点", DataType.轮廓集合.ToString(), Longs);
+                this.AddOutPutParam("创建首点", DataType.轮廓集合.ToString(), firstPointList);
 
-                List<HXLD> Lo1ngs = new List<HXLD>();
-                Lo1ngs.Add(new HXLD(XCross2));
-                this.AddOutPutParam("创建末点", DataType.轮廓集合.ToString(), Lo1ngs);
+                List<HXLD> lastPointList = new List<HXLD>();
+                lastPointList.Add(new HXLD(XCross2));
+                this.AddOutPutParam("创建末点", DataType.轮廓集合.ToString(), lastPointList);
 
-                List<HXLD> Longs1 = new List<HXLD>();
-                Longs1.Add(new HXLD(XCross3));
-                this.AddOutPutParam("创建中点", DataType.轮廓集合.ToString(), Longs1);
+                List<HXLD> centerPointList = new List<HXLD>();
+                centerPointList.Add(new HXLD(XCross3));
+                this.AddOutPutParam("创建中点", DataType.轮廓集合.ToString(), centerPointList);
 
            
-                List<HXLD> Longs2 = new List<HXLD>();
-                Longs2.Add(new HXLD(XCross4));
-                this.AddOutPutParam("两点直线", DataType.轮廓集合.ToString(), Longs2);
+                List<HXLD> lineList = new List<HXLD>();
+                lineList.Add(new HXLD(XCross4));
+                this.AddOutPutParam("两点直线", DataType.轮廓集合.ToString(), lineList);
                 this.AddOutPutParam("中心X", DataType.数值.ToString(), centerpointx);
                 this.AddOutPutParam("中心Y", DataType.数值.ToString(), centerpointy);
                 this.AddOutPutParam("弧度", DataType.数值.ToString(), centerpointa);
