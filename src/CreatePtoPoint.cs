@@ -30,7 +30,7 @@ namespace ZenviNo
         [NonSerialized]
         private Cthread unitCell;
         [NonSerialized]
-        private HImage intputImage;
+        private HImage inputImage;
         internal string Linkstring = null;
         internal double pointx1 = 0;
         internal double pointy1 = 0;
@@ -46,12 +46,12 @@ namespace ZenviNo
         internal bool showcross = false;
         internal  bool loadfrom = false; 
         internal string Linkstring1 = null,Linkstring2 = null, Linkstring3 = null, Linkstring4 = null;
-        [NonSerialized] private object sender = new object();
-        [NonSerialized] private object sender1 = new object();
-        [NonSerialized] private object sender2 = new object();
-        [NonSerialized] private object sender3 = new object();
+        [NonSerialized] private object linkValue = new object();
+        [NonSerialized] private object linkValue1 = new object();
+        [NonSerialized] private object linkValue2 = new object();
+        [NonSerialized] private object linkValue3 = new object();
         [NonSerialized]
-        private object sender4 = new object();
+        private object linkValue4 = new object();
 
         [NonSerialized]
         internal List<ROI> L_regions = new List<ROI>();
@@ -92,10 +92,10 @@ namespace ZenviNo
                      // The data type is read from the dialog's link control, so this depends on
                      // the UI_CreatePtoPoint instance existing before the step runs.
                      DataType type =UI_CreatePtoPoint.Instance.linkControls1.DataType;
-                    sender = unitCell.GetOutPutParamByName(Linkstring, type);
-                    intputImage = (HImage)sender;
+                    linkValue = unitCell.GetOutPutParamByName(Linkstring, type);
+                    inputImage = (HImage)linkValue;
                 }
-                if (intputImage != null)
+                if (inputImage != null)
                 {
                     if (UI_CreatePtoPoint.Instance.Visible)
                     {
@@ -104,41 +104,41 @@ namespace ZenviNo
                         if (unitCell.jobName == Cthread.FindJobByName(UI_Tool.M_instance.jobView.SelectedNode.Text).jobName)
 
                         {
-                            UI_CreatePtoPoint.Instance.hWindow_Final1.HobjectToHimage(intputImage);
+                            UI_CreatePtoPoint.Instance.hWindow_Final1.HobjectToHimage(inputImage);
                         }
                     }
-                    intputImage.GetImageSize(out imagewith, out imageheigh);
+                    inputImage.GetImageSize(out imagewith, out imageheigh);
                 }
                 if(Linkstring1!=null)
                 {
                     UI_CreatePtoPoint.Instance.linkControls2.Text = Linkstring1;
                     DataType type1 = UI_CreatePtoPoint.Instance.linkControls2.DataType;
-                    sender1 = unitCell.GetOutPutParamByName(Linkstring1, type1);
+                    linkValue1 = unitCell.GetOutPutParamByName(Linkstring1, type1);
                     // A coordinate is overwritten only when its link resolves to a non-null value.
                     // If a link is missing or returns null, the value from the last run or from
                     // the saved settings is kept.
-                    if(sender1!=null) pointx1 =Convert.ToDouble(sender1.ToString());
+                    if(linkValue1!=null) pointx1 =Convert.ToDouble(linkValue1.ToString());
                 }
                 if(Linkstring2 != null)
                 {
                     UI_CreatePtoPoint.Instance.linkControls3.Text = Linkstring2;
                     DataType type2 = UI_CreatePtoPoint.Instance.linkControls3.DataType;
-                    sender2 = unitCell.GetOutPutParamByName(Linkstring2, type2);
-                    if (sender2 != null) pointy1 = Convert.ToDouble(sender2.ToString());
+                    linkValue2 = unitCell.GetOutPutParamByName(Linkstring2, type2);
+                    if (linkValue2 != null) pointy1 = Convert.ToDouble(linkValue2.ToString());
                 }
                 if (Linkstring3 != null)
                 {
                     UI_CreatePtoPoint.Instance.linkControls4.Text = Linkstring3;
                     DataType type3 = UI_CreatePtoPoint.Instance.linkControls4.DataType;
-                    sender3 = unitCell.GetOutPutParamByName(Linkstring3, type3);
-                    if (sender3 != null) pointx2 = Convert.ToDouble(sender3.ToString());
+                    linkValue3 = unitCell.GetOutPutParamByName(Linkstring3, type3);
+                    if (linkValue3 != null) pointx2 = Convert.ToDouble(linkValue3.ToString());
                 }
                 if (Linkstring4 != null)
                 {
                     UI_CreatePtoPoint.Instance.linkControls5.Text = Linkstring4;
                     DataType type4 = UI_CreatePtoPoint.Instance.linkControls5.DataType;
-                    sender4 = unitCell.GetOutPutParamByName(Linkstring4, type4);
-                    if (sender4 != null) pointy2 = Convert.ToDouble(sender4.ToString());
+                    linkValue4 = unitCell.GetOutPutParamByName(Linkstring4, type4);
+                    if (linkValue4 != null) pointy2 = Convert.ToDouble(linkValue4.ToString());
                 }
 
             }
@@ -158,7 +158,7 @@ namespace ZenviNo
                 //重新更新输入
 
                 GetImage();
-                if (this.intputImage == null)
+                if (this.inputImage == null)
                 {
                     UI_Out.M_instance.Output("无图像输入", Color.Red);
                     return false;
